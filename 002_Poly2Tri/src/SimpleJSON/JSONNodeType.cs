@@ -1,0 +1,17 @@
+using System;
+
+namespace SimpleJSON {
+    /// <summary>
+    /// Values start at 1, so a default value of 0 matches no member.
+    /// </summary>
+    public enum JSONNodeType
+    {
+        Array = 1,
+        Object = 2,
+        String = 3,
+        Number = 4,
+        NullValue = 5,
+        Boolean = 6,
+        None = 7,
+    }
+}
