@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Poly2Mesh;
+using static Poly2Mesh;
 
 /// <summary>
 /// One floor of a building; holds its parts and the mesh drawn for the whole floor.

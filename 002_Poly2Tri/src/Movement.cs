@@ -1,5 +1,5 @@
 using UnityEngine;
-using Poly2Mesh;
+using static Poly2Mesh;
 
 public class Movement : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Poly2Mesh;
+using static Poly2Mesh;
 
 /// <summary>
 /// One building with its floors and parts; polygons are its outline.
