@@ -127,33 +127,41 @@ public static class Program
         string rest = w.Length > 1 ? w[1] : "";
         string[] a = rest.Split(' ');
         int frames = 1;
-        switch (w[0])
+        // As in the engine, an exception in a script is logged and the scene goes on.
+        try
         {
-            case "type": main.inputfile.text = rest; break;
-            case "press": Press(rest); break;
-            case "click": GUI.click = rest; break;
-            case "row":
-                Toggle row = floorToggles.GetChild(int.Parse(rest)).GetComponent<Toggle>();
-                row.isOn = !row.isOn;
-                break;
-            case "check": Check(a[0], a[1] == "on"); break;
-            case "slide":
-                if (a[0] == "Alpha") alphaSlider.value = float.Parse(a[1]);
-                else ui.SetLabelFontSize(float.Parse(a[1]));
-                break;
-            case "key":
-                Input.keys.Add(Key(rest));
-                Input.keysDown.Add(Key(rest));
-                break;
-            case "mouse":
-                if (int.TryParse(a[0], out int button)) Input.mouseButtons.Add(button);
-                else Input.keys.Add(Key(a[0]));
-                Input.axes["Mouse X"] = float.Parse(a[1]);
-                Input.axes["Mouse Y"] = float.Parse(a[2]);
-                break;
-            case "scroll": Input.axes["Mouse ScrollWheel"] = float.Parse(rest); break;
-            case "wait": frames = int.Parse(rest); break;
-            default: Console.WriteLine("unknown action: " + line); return;
+            switch (w[0])
+            {
+                case "type": main.inputfile.text = rest; break;
+                case "press": Press(rest); break;
+                case "click": GUI.click = rest; break;
+                case "row":
+                    Toggle row = floorToggles.GetChild(int.Parse(rest)).GetComponent<Toggle>();
+                    row.isOn = !row.isOn;
+                    break;
+                case "check": Check(a[0], a[1] == "on"); break;
+                case "slide":
+                    if (a[0] == "Alpha") alphaSlider.value = float.Parse(a[1]);
+                    else ui.SetLabelFontSize(float.Parse(a[1]));
+                    break;
+                case "key":
+                    Input.keys.Add(Key(rest));
+                    Input.keysDown.Add(Key(rest));
+                    break;
+                case "mouse":
+                    if (int.TryParse(a[0], out int button)) Input.mouseButtons.Add(button);
+                    else Input.keys.Add(Key(a[0]));
+                    Input.axes["Mouse X"] = float.Parse(a[1]);
+                    Input.axes["Mouse Y"] = float.Parse(a[2]);
+                    break;
+                case "scroll": Input.axes["Mouse ScrollWheel"] = float.Parse(rest); break;
+                case "wait": frames = int.Parse(rest); break;
+                default: Console.WriteLine("unknown action: " + line); return;
+            }
+        }
+        catch (Exception e)
+        {
+            Debug.LogError(e);
         }
         for (int i = 0; i < frames; i++)
         {
@@ -210,7 +218,12 @@ public static class Program
         {
             foreach (Etaza e in o.GetComponent<ObjectController>().etaze)
             {
-                GameObject f = e.meshData.obj;
+                GameObject f = e.meshData?.obj;
+                if (f == null)
+                {
+                    s.AppendLine($"floor {e.stevilkaEtaze}: not built");
+                    continue;
+                }
                 s.AppendLine($"floor {e.stevilkaEtaze}: height {f.transform.position.y:0.##} triangles {e.meshData.mesh.triangles.Length / 3} shown {f.activeSelf} mesh {f.GetComponent<MeshRenderer>().enabled} wires {f.GetComponent<wireframe>().render_wiresframe} alpha {f.GetComponent<MeshRenderer>().sharedMaterial.color.a:0.##}");
                 foreach (DelStavbe d in e.deliStavbe)
                 {
@@ -219,6 +232,7 @@ public static class Program
                 }
             }
         }
+        s.AppendLine($"lines drawn: {GL.vertices.Count / 2}");
         s.AppendLine("list " + (floorToggles.parent.gameObject.activeSelf ? "shown" : "hidden") + ":");
         for (int i = 0; i < floorToggles.childCount; i++)
         {

@@ -28,22 +28,24 @@ public class FileBrowserExtended
     {
         GUI.skin = guiSkin;
         GUILayout.Label(directory.FullName);
+        // The directory opened by a click changes once the whole list is drawn.
+        DirectoryInfo next = directory;
         if (directory.Parent != null && GUILayout.Button(new GUIContent("..", backTexture)))
         {
-            directory = directory.Parent;
+            next = directory.Parent;
         }
         foreach (string drive in Directory.GetLogicalDrives())
         {
             if (GUILayout.Button(new GUIContent(drive, driveTexture)))
             {
-                directory = new DirectoryInfo(drive);
+                next = new DirectoryInfo(drive);
             }
         }
         foreach (DirectoryInfo d in directory.GetDirectories().OrderBy(d => d.Name))
         {
             if (GUILayout.Button(new GUIContent(d.Name, directoryTexture)))
             {
-                directory = d;
+                next = d;
             }
         }
         foreach (FileInfo f in directory.GetFiles().Where(extensionCheck).OrderBy(f => f.Name))
@@ -63,6 +65,7 @@ public class FileBrowserExtended
                 }
             }
         }
+        directory = next;
         if (GUILayout.Button("Select"))
         {
             return Finish(chosen.FirstOrDefault());

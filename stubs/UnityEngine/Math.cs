@@ -69,9 +69,9 @@ namespace UnityEngine
         {
             get
             {
-                double sx = Math.Max(-1, Math.Min(1, -2 * (y * z - w * x)));
-                double ex = Math.Asin(sx);
-                double ey = Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
+                double m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y);
+                double ex = Math.Atan2(-2 * (y * z - w * x), Math.Sqrt(m02 * m02 + m22 * m22));
+                double ey = Math.Atan2(m02, m22);
                 double ez = Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
                 return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
             }
