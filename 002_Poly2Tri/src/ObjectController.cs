@@ -507,7 +507,6 @@ public class ObjectController : MonoBehaviour
 
                 buildingPart.CreateBuildingPartNumber(buildingPart.stevilkaDelaStavbe, MainManager.inst.BuildingPartNumberPrefab, etaza.meshData.obj.transform);
             }
-            ToggleBuildingParts(true);
         }
 
         // Failed floors are removed backwards so indices stay valid. Later code dereferences
@@ -518,6 +517,10 @@ public class ObjectController : MonoBehaviour
             {
                 etaze.RemoveAt(i);
             }
+        }
+        if (deliStavb != null)
+        {
+            ToggleBuildingParts(true);
         }
 
         UIManager.inst.CreateFloorViews(this);

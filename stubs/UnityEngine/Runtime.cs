@@ -36,6 +36,13 @@ namespace UnityEngine
             destroyed.Clear();
         }
 
+        // Forgets every behaviour, so that a new scene runs alone.
+        public static void Clear()
+        {
+            behaviours.Clear();
+            destroyed.Clear();
+        }
+
         private static List<MonoBehaviour> Live() => behaviours.Where(b => b.enabled && b.gameObject.activeInHierarchy).ToList();
 
         private static bool Below(Transform t, Transform root) => t != null && (t == root || Below(t.parent, root));
