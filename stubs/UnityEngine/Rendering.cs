@@ -81,9 +81,8 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public bool released;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public void Release() => released = true;
+        public void Release() { }
     }
 
     public class Material : Object
