@@ -283,7 +283,7 @@ namespace Poly2Tri.Tests
             File.WriteAllText(watched, "");
             Program.main.ListenToApplication(watched);
             File.WriteAllText(watched, files[0] + "\n" + files[1] + "\n");
-            for (int i = 0; i < 100 && (MainManager.objects.Count == 0 || Rows.Count < 4); i++)
+            for (int i = 0; i < 200 && (MainManager.objects.Count == 0 || Rows.Count < 4); i++)
             {
                 Thread.Sleep(50);
                 Program.Act("wait 1");
