@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (not the engine itself): the frame loop, input, time, log and the
-// immediate-mode GUI. Host, and the setters of Input, Time and GUI, are the stand-in's own: the
+// Stand-in for the Unity engine (not the engine itself): the frame loop, input, a fixed frame time, log and the
+// immediate-mode GUI. Host, and the setters of Input and GUI, are the stand-in's own: the
 // player uses them to run frames and to hand the user's actions to the scripts.
 using System;
 using System.Collections.Generic;
@@ -87,7 +87,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float deltaTime { get; set; } = 0.02f;
+        public static float deltaTime => 0.02f;
     }
 
     public static class Debug
@@ -105,8 +105,8 @@ namespace UnityEngine
     public class GUIContent
     {
         public string text;
-        public Texture image;
-        public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
+        // Nothing is drawn, so the image is not kept.
+        public GUIContent(string text, Texture image) { this.text = text; }
     }
 
     public static class GUI
