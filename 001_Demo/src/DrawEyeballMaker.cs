@@ -83,6 +83,7 @@ namespace Demo
             }
             pb.TranslateTransform(-Xpos, -Ypos);
             pb.SmoothingMode = SmoothingMode.None;
+            pen.Dispose();
         }
     }
 }

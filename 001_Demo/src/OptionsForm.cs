@@ -933,6 +933,10 @@ namespace Demo
 		// Saves settings to the options state and closes the form
 		public void ApplyButton_Click(Object sender, System.EventArgs e)
 		{
+			// Kept so that a failed check can undo the fields written before it.
+			OptionsState Saved = new OptionsState();
+			Saved.CopyFrom(OptState);
+
 			// General
 			OptState.title = TitleBox.Text;
 
@@ -945,11 +949,12 @@ namespace Demo
 				OptState.paperSizeUnit = PaperSizeUnitComboBox.SelectedIndex;
 
 				// On a bad value, ValidateAndSet returns -1 and switches to the tab. Apply then
-				// stops without closing, and fields saved above this point stay written.
+				// puts back the fields saved above this point and stops without closing.
 				double val = ValidateAndSet(PaperSizeWidthTextBox.Text, PaperSizeUnitComboBox.SelectedIndex, "Paper width", PageTab);
 				if (val == -1)
 				{
 					new HighlightSystem(PaperSizeWidthTextBox);
+					OptState.CopyFrom(Saved);
 					return;
 				}
 				// The cast truncates toward zero. For example, 8.5 in becomes 12240 twips and 21
@@ -960,6 +965,7 @@ namespace Demo
 				if (val == -1)
 				{
 					new HighlightSystem(PaperSizeHeightTextBox);
+					OptState.CopyFrom(Saved);
 					return;
 				}
 				OptState.paperSizeHeight = (int) val;
@@ -978,6 +984,7 @@ namespace Demo
 				if (val == -1)
 				{
 					new HighlightSystem(MarginTopTextBox);
+					OptState.CopyFrom(Saved);
 					return;
 				}
 				OptState.marginTop = (int) val;
@@ -985,6 +992,7 @@ namespace Demo
 				if (val == -1)
 				{
 					new HighlightSystem(MarginBottomTextBox);
+					OptState.CopyFrom(Saved);
 					return;
 				}
 				OptState.marginBottom = (int) val;
@@ -992,6 +1000,7 @@ namespace Demo
 				if (val == -1)
 				{
 					new HighlightSystem(MarginLeftTextBox);
+					OptState.CopyFrom(Saved);
 					return;
 				}
 				OptState.marginLeft = (int) val;
@@ -999,6 +1008,7 @@ namespace Demo
 				if (val == -1)
 				{
 					new HighlightSystem(MarginRightTextBox);
+					OptState.CopyFrom(Saved);
 					return;
 				}
 				OptState.marginRight = (int) val;
@@ -1017,6 +1027,7 @@ namespace Demo
 				if (val == -1)
 				{
 					new HighlightSystem(BorderWidthTextBox);
+					OptState.CopyFrom(Saved);
 					return;
 				}
 				OptState.borderWidth = (int) val;
@@ -1025,6 +1036,7 @@ namespace Demo
 				if (val == -1)
 				{
 					new HighlightSystem(BorderSpacingTextBox);
+					OptState.CopyFrom(Saved);
 					return;
 				}
 				OptState.borderSpace = (int) val;
@@ -1044,6 +1056,7 @@ namespace Demo
 				if (val == -1)
 				{
 					new HighlightSystem(PageNumDistanceTextBox);
+					OptState.CopyFrom(Saved);
 					return;
 				}
 				OptState.distanceFromEdge = (int) val;

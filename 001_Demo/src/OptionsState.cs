@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Collections;
+using System.Reflection;
 
 namespace Demo
 {
@@ -110,5 +111,14 @@ namespace Demo
         public Boolean noScaling = false;
         public Boolean duplexShort = false;
         public Boolean duplexLong = false;
+
+        /// <summary>
+        /// Copies every field of From into this state.
+        /// </summary>
+        public void CopyFrom(OptionsState From)
+        {
+            foreach (FieldInfo Field in typeof(OptionsState).GetFields(BindingFlags.Instance | BindingFlags.Public))
+                Field.SetValue(this, Field.GetValue(From));
+        }
     }
 }

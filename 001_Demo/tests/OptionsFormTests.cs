@@ -176,6 +176,19 @@ namespace Demo.Tests
             Assert.True(form.IsDisposed);
             Assert.Equal("", state.title);
             Assert.False(state.hideComments);
+
+            // An Apply that stops on a bad number leaves nothing written for Cancel to keep.
+            state = new OptionsState();
+            form = Open(state);
+            Get<TextBox>(form, "TitleBox").Text = "Changed";
+            Get<CheckBox>(form, "PaperSizeCustomCheckBox").Checked = true;
+            Get<TextBox>(form, "PaperSizeWidthTextBox").Text = "abc";
+            CloseMessageBox();
+            Get<Button>(form, "ApplyButton").PerformClick();
+            Get<Button>(form, "CancelBtn").PerformClick();
+            Assert.Equal("", state.title);
+            Assert.False(state.paperSizeCustom);
+            Assert.Equal(OptionsState.UNIT_NONE, state.paperSizeUnit);
         }
 
         [Fact]
