@@ -29,6 +29,7 @@ public class MainManager : MonoBehaviour
     private string buildingPartsFile;
     private bool hasChange;
     private bool changedFiles;
+    private readonly object filesLock = new object();
     internal bool showFileSelect = false;
     public static List<GameObject> objects = new List<GameObject>();
     public static MainManager inst;
@@ -82,26 +83,33 @@ public class MainManager : MonoBehaviour
 
     /// <summary>
     /// FileSystemWatcher raises this on a worker thread, so it only stores the paths and sets a
-    /// flag, and Update builds the objects on the main thread. The watched file gives the floors
+    /// flag, and Update builds the objects on the main thread. Both hold filesLock, so a change
+    /// during a build waits and is built on the next frame. The watched file gives the floors
     /// path on its first line and the building-parts path on its second.
     /// </summary>
     private void Watcher_Changed(object sender, FileSystemEventArgs e)
     {
-        StreamReader reader = new StreamReader(e.FullPath);
-        floorsFile = reader.ReadLine();
-        buildingPartsFile = reader.ReadLine();
-        reader.Close();
+        lock (filesLock)
+        {
+            StreamReader reader = new StreamReader(e.FullPath);
+            floorsFile = reader.ReadLine();
+            buildingPartsFile = reader.ReadLine();
+            reader.Close();
 
-        changedFiles = true;
+            changedFiles = true;
+        }
     }
 
     // Update is called once per frame
     void Update ()
     {
-        if( changedFiles)
+        lock (filesLock)
         {
-            Generate(new string[] { floorsFile, buildingPartsFile });
-            changedFiles = false;
+            if( changedFiles)
+            {
+                Generate(new string[] { floorsFile, buildingPartsFile });
+                changedFiles = false;
+            }
         }
     }
 

@@ -209,7 +209,7 @@ public class ObjectController : MonoBehaviour
         filter.mesh = mdata.mesh;
         MeshRenderer renderer = mdata.obj.GetComponent<MeshRenderer>();
         // Gives each floor its own material, so the texture set next isn't shared between floors.
-        renderer.material = Instantiate(renderer.material);
+        renderer.material = Instantiate(renderer.sharedMaterial);
 
         renderer.material.mainTexture = new Texture2D(1024, 1024, TextureFormat.RGBA32, false);
         return mdata.obj;
@@ -391,7 +391,9 @@ public class ObjectController : MonoBehaviour
                 if (p.outside.Count == 0)
                 {
                     UIManager.inst.ShowWarning("Prazni poligon v etazi " + e.stevilkaEtaze);
-                    // Returns with this.etaze already replaced and no meshes built.
+                    // No meshes are built, so no floor is kept, as with no input.
+                    this.etaze = new List<Etaza>();
+                    UIManager.inst.CreateFloorViews(this);
                     return;
                 }
                 for (int i = 0; i < p.outside.Count; i++)
@@ -459,6 +461,8 @@ public class ObjectController : MonoBehaviour
         if (floor == null)
         {
             UIManager.inst.ShowWarning("Napaka pri triangulaciji poligona prve etaze");
+            this.etaze = new List<Etaza>();
+            UIManager.inst.CreateFloorViews(this);
             return;
         }
 

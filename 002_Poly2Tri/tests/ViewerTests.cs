@@ -116,13 +116,19 @@ namespace Poly2Tri.Tests
             Program.Act("press CloseWarning");
             Assert.Null(Warning);
 
+            Building();
+            Program.Act("press Refresh");
             Program.Act("type " + Write("empty.geojson", Floor(1, 0, Polygon("[]"))));
             Program.Act("press Generate");
             Assert.Equal("Prazni poligon v etazi 1", Warning);
+            // No unbuilt floor is kept for the frames to draw, and the old building's rows go.
+            Assert.Empty(Floors);
+            Assert.Empty(Rows);
 
             Program.Act("type " + Write("line.geojson", Floor(1, 0, Polygon(Ring(0, 0, 1, 0, 2, 0)))));
             Program.Act("press Generate");
             Assert.Equal("Napaka pri triangulaciji poligona prve etaze", Warning);
+            Assert.Empty(Floors);
 
             Program.main.Generate(new[] { Write("f.geojson", Floor(1, 0, Polygon(Ring(0, 0, 4, 0, 4, 4)))), Write("p.geojson", Part(9, 7, 1, Polygon(Ring(0, 0, 1, 0, 1, 1)))) });
             Assert.Equal("Etaza 7 za del stavbe 9 ni bila najdena", Warning);
