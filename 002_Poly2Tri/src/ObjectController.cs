@@ -392,8 +392,7 @@ public class ObjectController : MonoBehaviour
                 {
                     UIManager.inst.ShowWarning("Prazni poligon v etazi " + e.stevilkaEtaze);
                     // No meshes are built, so no floor is kept, as with no input.
-                    this.etaze = new List<Etaza>();
-                    UIManager.inst.CreateFloorViews(this);
+                    Create(null, null);
                     return;
                 }
                 for (int i = 0; i < p.outside.Count; i++)
@@ -461,8 +460,7 @@ public class ObjectController : MonoBehaviour
         if (floor == null)
         {
             UIManager.inst.ShowWarning("Napaka pri triangulaciji poligona prve etaze");
-            this.etaze = new List<Etaza>();
-            UIManager.inst.CreateFloorViews(this);
+            Create(null, null);
             return;
         }
 
